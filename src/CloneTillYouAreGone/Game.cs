@@ -114,9 +114,8 @@ namespace CloneTillYouAreGone
 
                 switch (playMode) {
                     case PlayMode.NoOnePlays: {
-                            // Fighter 1 is wired to chase fighter 0 here; after that fighter 1
-                            // becomes playerOne, so fighter 0 (spawned earlier) is not
-                            // reconfigured by the second block in this pass.
+                            // Fighter 1 is wired to chase fighter 0 here; in the same pass
+                            // fighter 0 (spawned earlier) is wired to chase fighter 1.
                             if (i == 0) {
                                 playerOne = player;
                             }
@@ -133,17 +132,17 @@ namespace CloneTillYouAreGone
                             }
 
                             if (i == 1) {
-                                playerOne = player;
+                                playerOne.kiMode = true;
+                                playerOne.kiEnemy = player.gameObject;
+                                playerOne.gameObject.AddComponent<UnityEngine.AI.NavMeshAgent>();
+                                var enemy = playerOne.gameObject.AddComponent<Enemy>();
+                                enemy.kiEnemy = true;
+                                enemy.ememyPlayer = player.transform;
+                                enemy.player = playerOne.transform;
                             }
 
-                            if (i == 0) {
-                                player.kiMode = true;
-                                player.kiEnemy = playerOne.gameObject;
-                                player.gameObject.AddComponent<UnityEngine.AI.NavMeshAgent>();
-                                var enemy = obj.AddComponent<Enemy>();
-                                enemy.kiEnemy = true;
-                                enemy.ememyPlayer = playerOne.transform;
-                                enemy.player = player.transform;
+                            if (i == 1) {
+                                playerOne = player;
                             }
 
                         }

@@ -107,7 +107,7 @@ namespace CloneTillYouAreGone {
         }
 
         public void Exit() {
-            Debug.Log("Todo");
+            Application.Quit();
         }
 
         private void OnDestroy() {

@@ -386,7 +386,9 @@ namespace CloneTillYouAreGone
         IEnumerator HighlightRoutine()
         {
             Debug.Log("Highlight");
-            yield return new WaitForEndOfFrame();
+            ChangeMaterialProperty(m => { m.SetColor("_EmissionColor", Color.white); });
+            yield return new WaitForSeconds(1f);
+            ChangeMaterialProperty(m => { m.SetColor("_EmissionColor", Color.black); });
         }
 
         public void ClonePlayer(Game game)
