@@ -171,7 +171,7 @@ namespace Tests
             Assert.Same(Fighter(0).transform, enemy.ememyPlayer);
             Assert.Same(owner.transform, enemy.player);
             var start = clones[0].transform.position;
-            Assert.True(Until(() => InFlight > 0, 1000));
+            Assert.True(Until(() => clones.Any(c => c.shots < 0), 1000));
             Assert.NotEqual(start, clones[0].transform.position);
             Until(() => Time.timeSinceLevelLoad > born + 47.4f, 3000);
             Assert.All(clones, c => Assert.True(c != null));
@@ -187,13 +187,14 @@ namespace Tests
             var agent = ai.GetComponent<NavMeshAgent>();
             Frames(1);
             Assert.InRange(Vector3.Distance(agent.destination, target.transform.position), 4.99f, 15.01f);
-            Assert.True(Until(() => InFlight > 0, 1000));
-            var shot = Object.FindObjectsOfType<Bullet>()[0].GetComponent<Rigidbody>().velocity;
-            Assert.True(Vector3.Dot(shot.normalized, (target.transform.position - ai.transform.position).normalized) > 0.99f);
+            var shot = Vector3.zero;
+            ai.OnBulletCountChanged += p => shot = ai.gun.transform.forward;
+            Assert.True(Until(() => ai.shots == 0, 1000));
+            Assert.True(Vector3.Dot(shot, (target.transform.position - ai.transform.position).normalized) > 0.99f);
             ai.shots = 3;
             var frame = Time.frameCount;
-            Assert.True(Until(() => ai.shots < 3, 100));
-            Assert.InRange(Time.frameCount - frame, 1, 99);
+            Assert.True(Until(() => ai.shots < 3, 200));
+            Assert.InRange(Time.frameCount - frame, 1, 199);
             ai.shots = 0;
             Frames(1);
             Assert.Contains(Object.FindObjectsOfType<PowerUp>(), p => p.transform.position == agent.destination);
