@@ -107,7 +107,6 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public const float PI = MathF.PI;
         public const float Deg2Rad = MathF.PI / 180f;
 
         public static float Sin(float f) => MathF.Sin(f);

@@ -123,13 +123,12 @@ namespace UnityEngine
     public class ScriptableObject : Object { }
 
     /// <summary>
-    /// Position and rotation relative to the parent; scale is kept but not applied.
+    /// Position and rotation relative to the parent; there is no scale.
     /// </summary>
     public sealed class Transform : Component
     {
         public Vector3 localPosition;
         public Quaternion localRotation = Quaternion.identity;
-        public Vector3 localScale = Vector3.one;
         internal readonly List<Transform> children = new List<Transform>();
 
         public Transform parent { get; private set; }
