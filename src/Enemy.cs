@@ -9,10 +9,10 @@ using UnityEngine.AI;
 public class Enemy : MonoBehaviour
 {
     public Transform player;
-    public Transform ememyPlayer;
+    public Transform enemyPlayer;
     NavMeshAgent navAgent;
 
-    Vector3 curentTarget;
+    Vector3 currentTarget;
 
     /// <summary>
     /// Not read anywhere in this class.
@@ -80,19 +80,19 @@ public class Enemy : MonoBehaviour
             var p = GetComponent<Player>();
             if (p.shots > 0)
             {
-                curentTarget = GetPosition(CloneType.Normal);
+                currentTarget = GetPosition(CloneType.Normal);
             }
             else
             {
-                curentTarget = GetPosition(CloneType.PowerUpBuddy);
+                currentTarget = GetPosition(CloneType.PowerUpBuddy);
             }
-            navAgent.destination = curentTarget;
+            navAgent.destination = currentTarget;
             myself.animator.SetFloat("Velocity", navAgent.velocity.magnitude);
             return;
         }
 
-        curentTarget = GetPosition(cloneType);
-        navAgent.destination = curentTarget;
+        currentTarget = GetPosition(cloneType);
+        navAgent.destination = currentTarget;
         myself.animator.SetFloat("Velocity", navAgent.velocity.magnitude);
     }
 
@@ -109,7 +109,7 @@ public class Enemy : MonoBehaviour
         switch (type)
         {
             case CloneType.Normal:
-                pos = ememyPlayer.position + offset;
+                pos = enemyPlayer.position + offset;
                 break;
             case CloneType.Buddy:
                 pos = player.position + offset;
@@ -123,7 +123,7 @@ public class Enemy : MonoBehaviour
                 // origin would also be ignored and the clone falls back to chasing the enemy.
                 if (p == Vector3.zero)
                 {
-                    pos = ememyPlayer.position + offset;
+                    pos = enemyPlayer.position + offset;
                 }
                 else
                 {

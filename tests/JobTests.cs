@@ -43,7 +43,7 @@ namespace Tests
             Frames(3);
             Assert.Equal(PlayMode.OnePlay, Match.playMode);
             Assert.False(Fighter(0).kiMode);
-            Assert.Same(Fighter(0).transform, Fighter(1).GetComponent<Enemy>().ememyPlayer);
+            Assert.Same(Fighter(0).transform, Fighter(1).GetComponent<Enemy>().enemyPlayer);
             Assert.Equal(0, Menus);
 
             ReInput.Press(0, "Pause");
@@ -55,8 +55,8 @@ namespace Tests
             Assert.True(a.kiMode && b.kiMode);
             Assert.Same(b.gameObject, a.kiEnemy);
             Assert.Same(a.gameObject, b.kiEnemy);
-            Assert.Same(b.transform, a.GetComponent<Enemy>().ememyPlayer);
-            Assert.Same(a.transform, b.GetComponent<Enemy>().ememyPlayer);
+            Assert.Same(b.transform, a.GetComponent<Enemy>().enemyPlayer);
+            Assert.Same(a.transform, b.GetComponent<Enemy>().enemyPlayer);
 
             Input.Press(KeyCode.L);
             Frames(1);
@@ -168,7 +168,7 @@ namespace Tests
             var born = Time.timeSinceLevelLoad;
             var clones = owner.cloneList.ToArray();
             var enemy = clones[0].GetComponent<Enemy>();
-            Assert.Same(Fighter(0).transform, enemy.ememyPlayer);
+            Assert.Same(Fighter(0).transform, enemy.enemyPlayer);
             Assert.Same(owner.transform, enemy.player);
             var start = clones[0].transform.position;
             Assert.True(Until(() => clones.Any(c => c.shots < 0), 1000));

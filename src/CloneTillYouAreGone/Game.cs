@@ -76,8 +76,8 @@ namespace CloneTillYouAreGone
             playerList = new List<Player>(FindObjectsOfType<Player>());
             playerList.Sort((x, y) => x.playerNumber.CompareTo(y.playerNumber));
 
-            GameObject atmoPArticles = Resources.Load("Atmo") as GameObject;
-            Instantiate(atmoPArticles);
+            GameObject atmoParticles = Resources.Load("Atmo") as GameObject;
+            Instantiate(atmoParticles);
         }
 
         /// <summary>
@@ -127,7 +127,7 @@ namespace CloneTillYouAreGone
                                 player.gameObject.AddComponent<UnityEngine.AI.NavMeshAgent>();
                                 var enemy = obj.AddComponent<Enemy>();
                                 enemy.kiEnemy = true;
-                                enemy.ememyPlayer = playerOne.transform;
+                                enemy.enemyPlayer = playerOne.transform;
                                 enemy.player = player.transform;
                             }
 
@@ -137,7 +137,7 @@ namespace CloneTillYouAreGone
                                 playerOne.gameObject.AddComponent<UnityEngine.AI.NavMeshAgent>();
                                 var enemy = playerOne.gameObject.AddComponent<Enemy>();
                                 enemy.kiEnemy = true;
-                                enemy.ememyPlayer = player.transform;
+                                enemy.enemyPlayer = player.transform;
                                 enemy.player = playerOne.transform;
                             }
 
@@ -157,7 +157,7 @@ namespace CloneTillYouAreGone
                             player.gameObject.AddComponent<UnityEngine.AI.NavMeshAgent>();
                             var enemy = obj.AddComponent<Enemy>();
                             enemy.kiEnemy = true;
-                            enemy.ememyPlayer = playerOne.transform;
+                            enemy.enemyPlayer = playerOne.transform;
                             enemy.player = player.transform;
                         }
                         }

@@ -431,7 +431,7 @@ namespace CloneTillYouAreGone
                 var enemy = clone.AddComponent<Enemy>();
                 // Each clone chases the player in the other slot; this expects playerList to hold
                 // at least two players.
-                enemy.ememyPlayer = playerNumber == 0 ? game.playerList[1].gameObject.transform : game.playerList[0].gameObject.transform;
+                enemy.enemyPlayer = playerNumber == 0 ? game.playerList[1].gameObject.transform : game.playerList[0].gameObject.transform;
                 enemy.player = originPlayer.transform;
                 var playerComp = clone.GetComponent<Player>();
                 playerComp.isClone = true;
