@@ -77,8 +77,7 @@ public class Enemy : MonoBehaviour
         // reload.
         if (kiEnemy)
         {
-            var p = GetComponent<Player>();
-            if (p.shots > 0)
+            if (myself.shots > 0)
             {
                 currentTarget = GetPosition(CloneType.Normal);
             }
