@@ -3,8 +3,8 @@ using UnityEngine.UI;
 using UnityEngine.PostProcessing;
 
 /// <summary>
-/// Fills the slider step by step, then either counts up a number every third frame or shows the
-/// name with a pulsing bloom.
+/// Fills the slider step by step, then shows the name, or with chatCount a number that counts up
+/// every third frame, with a pulsing bloom.
 /// </summary>
 public class SubHype : MonoBehaviour {
 
@@ -36,8 +36,8 @@ public class SubHype : MonoBehaviour {
         if(slider.value < 1f) {
             slider.value += sliderSpeed;
         } else {
-            // While counting, it returns early, so the name stays hidden and the bloom never
-            // pulses.
+            // While counting, every third frame only writes the next number and returns; on the
+            // other frames the text is shown and the bloom pulses.
             if(chatCount && Time.frameCount % 3 ==0) {
                 txtName.text = string.Empty + (chatToepps++);
                 return;
