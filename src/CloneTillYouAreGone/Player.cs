@@ -245,11 +245,12 @@ namespace CloneTillYouAreGone
 
         /// <summary>
         /// Unregisters from the origin first, so radar and clone counts stop counting this instance
-        /// while it dissolves.
+        /// while it dissolves; it is disabled, so it neither shoots nor dies again meanwhile.
         /// </summary>
         public void Die()
         {
             originPlayer.RemoveClone(this);
+            enabled = false;
             if (!isClone)
             {
                 PlaySound(desolveClip);
@@ -426,9 +427,11 @@ namespace CloneTillYouAreGone
                 Vector3 clonePosition = GetClonePosition(this);
                 // Instantiating this gameObject copies the victim along with its current settings.
                 GameObject clone = Instantiate(gameObject, clonePosition, Quaternion.identity);
-                // The copy is made without the agent; NavMeshAgent and Enemy are added afterwards.
-                clone.AddComponent<NavMeshAgent>();
-                var enemy = clone.AddComponent<Enemy>();
+                // A copy of a clone or of the AI opponent already has NavMeshAgent and Enemy; a
+                // copy of a human fighter gets them added.
+                if (clone.GetComponent<NavMeshAgent>() == null) clone.AddComponent<NavMeshAgent>();
+                var enemy = clone.GetComponent<Enemy>();
+                if (enemy == null) enemy = clone.AddComponent<Enemy>();
                 // Each clone chases the player in the other slot; this expects playerList to hold
                 // at least two players.
                 enemy.enemyPlayer = playerNumber == 0 ? game.playerList[1].gameObject.transform : game.playerList[0].gameObject.transform;
@@ -439,6 +442,7 @@ namespace CloneTillYouAreGone
                 {
                     // A clone of the AI opponent turns into a plain clone.
                     playerComp.kiMode = false;
+                    enemy.kiEnemy = false;
                 }
 
                 playerComp.OnBulletHit += game.OnCloneHit;
