@@ -281,10 +281,14 @@ namespace Tests
             Player winner = Fighter(0), loser = Fighter(1);
             Play.Shoot(loser, 0);
             Frames(30);
+            Play.Shoot(loser, 0);
+            Frames(40);
             var clones = loser.cloneList.ToArray();
             loser.lifes = 1;
             Play.Shoot(loser, 0);
             Frames(1);
+            // A clone hit while game over kills the others does not end that walk early.
+            Play.Shoot(clones[0], 0);
             Assert.Equal(winner.playerName + " (t)wins!", Hud.txtWinner.text);
             Assert.Equal(1f, Hud.animator.GetFloat("GameOver"));
             Assert.Same(Hud.btRestart.gameObject, EventSystem.current.currentSelectedGameObject);

@@ -237,9 +237,9 @@ namespace CloneTillYouAreGone
 
         private IEnumerator KillClones(Player player) {
             // Walks backwards with one death per frame, so the list can shrink during Die without
-            // skipping entries.
+            // skipping entries; an index that other deaths have put past the end is passed over.
             for(int i = player.cloneList.Count -1; i >= 0; i--) {
-                player.cloneList[i].Die();
+                if (i < player.cloneList.Count) player.cloneList[i].Die();
                 yield return new WaitForEndOfFrame();
             }
         }
